@@ -13,7 +13,8 @@ using KactusDiscovery;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono sends the text of an undeclared FaultException only with the exception details.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KAcRopueWCF : IKAcRopueWCF
     {
         static readonly Dictionary<string, List<object>> tablas = new Dictionary<string, List<object>>();
