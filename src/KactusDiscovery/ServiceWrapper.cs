@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Description;
@@ -20,7 +25,52 @@ namespace KactusDiscovery
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1)));
             KnownTypesBehavior.Apply(factory.Endpoint);
-            Channel = factory.CreateChannel();
+            Channel = (T)new CanalProxy(factory.CreateChannel(), factory.Endpoint.Binding.SendTimeout).GetTransparentProxy();
+        }
+
+        /// <summary>
+        /// Mono reports a connection that the server has closed as a TimeoutException raised before
+        /// the timeout, or as an IOException, where WCF raises the CommunicationException on which
+        /// KAcRopue reconnects; this proxy over the channel raises that instead.
+        /// </summary>
+        class CanalProxy : RealProxy, IRemotingTypeInfo
+        {
+            readonly object canal;
+            readonly TimeSpan timeout;
+
+            public CanalProxy(object canal, TimeSpan timeout) : base(typeof(T))
+            {
+                this.canal = canal;
+                this.timeout = timeout;
+            }
+
+            public string TypeName { get; set; }
+
+            public bool CanCastTo(Type fromType, object o)
+            {
+                return fromType.IsInstanceOfType(canal);
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage llamada = (IMethodCallMessage)msg;
+                object[] args = llamada.Args;
+                DateTime inicio = DateTime.UtcNow;
+                try
+                {
+                    object resultado = llamada.MethodBase.Invoke(canal, args);
+                    return new ReturnMessage(resultado, args, args.Length, llamada.LogicalCallContext, llamada);
+                }
+                catch (TargetInvocationException ext)
+                {
+                    Exception error = ext.InnerException;
+                    if (error is IOException || error is TimeoutException && DateTime.UtcNow - inicio < timeout)
+                    {
+                        error = new CommunicationException(error.Message, error);
+                    }
+                    return new ReturnMessage(error, llamada);
+                }
+            }
         }
     }
 
