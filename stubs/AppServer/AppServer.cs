@@ -33,7 +33,7 @@ namespace AppServer
             Console.WriteLine("[" + usuario + " " + empresa + " " + programa + "] " + operacion + " " + detalle);
             if (requiereLogin && usuario == null)
             {
-                throw new FaultException(operacion + ": la sesión no ha iniciado sesión");
+                throw new FaultException(operacion + ": no se ha iniciado sesión");
             }
         }
 

@@ -179,13 +179,13 @@ namespace KAcRopueBD.Tests
         {
             KAcRopue kacropue = Conectar();
             Assert.Equal("El proveedor NOEXISTE no existe", Assert.Throws<COMException>(() => kacropue.AS_GetRecords("NOEXISTE", -1, out cuenta, 0, "", ref datos, ref propietario)).Message);
-            Assert.Equal("GenerarRMT: la sesión no ha iniciado sesión", Assert.Throws<COMException>(() => Abrir().GenerarRMT(new object[0])).Message);
+            Assert.Equal("GenerarRMT: no se ha iniciado sesión", Assert.Throws<COMException>(() => Abrir().GenerarRMT(new object[0])).Message);
         }
 
         [Fact]
         public void LostConnection_IsReopenedWithTheLoginReplayedWhereTheMemberRetries()
         {
-            // Seven clients for the members that reconnect, one for the rest: the stand-in takes ten sessions.
+            // Seven clients for the members that reconnect, one for the rest: Mono hosts ten sessions at a time.
             KAcRopue[] k = Enumerable.Range(0, 8).Select(i => ConFilas("RECONEXION")).ToArray();
             host.Close();
             host = AppServer.KAcRopueWCF.Open(port);
