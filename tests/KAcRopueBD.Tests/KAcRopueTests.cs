@@ -91,12 +91,16 @@ namespace KAcRopueBD.Tests
         }
 
         [Fact]
-        public void ActualizarSalidas_And_AsignaEmpresa_ReachTheServer()
+        public void ActualizarSalidas_ReachesTheServer()
         {
-            KAcRopue kacropue = Conectar();
-            kacropue.ActualizarSalidas("NOMINA");
-            kacropue.AsignaEmpresa(new object[] { 7 });
+            Conectar().ActualizarSalidas("NOMINA");
             Assert.Contains("ActualizarSalidas NOMINA", salida.ToString());
+        }
+
+        [Fact]
+        public void AsignaEmpresa_ReachesTheServer()
+        {
+            Conectar().AsignaEmpresa(new object[] { 7 });
             Assert.Contains("AsignaEmpresa 7", salida.ToString());
         }
 
