@@ -66,8 +66,8 @@ namespace KAcRopueBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call opens a new channel and drops the reference to the old one without closing
-            // it.
+            // Each call opens a new channel; the old one is aborted, as it may have lost its connection.
+            if (com != null) ((System.ServiceModel.IClientChannel)(com)).Abort();
             ServiceWrapper<IKAcRopueWCF> mServiceOpener = new ServiceWrapper<IKAcRopueWCF>(valueA, valueB);
             com = mServiceOpener.Channel;
         }
@@ -75,8 +75,8 @@ namespace KAcRopueBD
         #region IAppServer Members
 
         /// <summary>
-        /// Retried once after a lost connection or a timeout. A second failure during the retry
-        /// escapes uncaught, because the handler is already running.
+        /// After a lost connection or a timeout the channel is reopened, but the Delta is not resent:
+        /// the first attempt may have reached the server, so the failure is raised.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -92,19 +92,15 @@ namespace KAcRopueBD
             {
                 throw new System.Runtime.InteropServices.COMException(ext.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException ext)
             {
-                // The retry resends the same Delta. If the first attempt reached the server before
-                // the connection dropped, the updates may be applied twice.
                 InicializaServer();
-                objR = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return objR == null ? System.DBNull.Value : objR;
+                throw new System.Runtime.InteropServices.COMException(ext.GetType().FullName + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException ext)
             {
                 InicializaServer();
-                objR = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return objR == null ? System.DBNull.Value : objR;
+                throw new System.Runtime.InteropServices.COMException(ext.GetType().FullName + Message);
             }
             catch (Exception ext)
             {
@@ -520,27 +516,17 @@ namespace KAcRopueBD
             {
                 throw new System.Runtime.InteropServices.COMException(ext.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException ext)
             {
-                // Retried once after a reconnect. The statement may have run on the server before
-                // the failure, so it can run twice.
+                // The channel is reopened, but the statement is not resent: it may have run on the
+                // server before the failure.
                 InicializaServer();
-                object[] olocal = (object[])pDataIN;
-                int iResut = 0;
-                object[] pDatOU;
-                iResut = com.EjecutarSQL(olocal, out pDatOU, out pStError);
-                pDataOUT = pDatOU;
-                return iResut;
+                throw new System.Runtime.InteropServices.COMException(ext.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException ext)
             {
                 InicializaServer();
-                object[] olocal = (object[])pDataIN;
-                int iResut = 0;
-                object[] pDatOU;
-                iResut = com.EjecutarSQL(olocal, out pDatOU, out pStError);
-                pDataOUT = pDatOU;
-                return iResut;
+                throw new System.Runtime.InteropServices.COMException(ext.GetType().FullName + "  " + Message);
             }
             catch (Exception ext)
             {

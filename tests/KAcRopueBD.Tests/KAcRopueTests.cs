@@ -196,11 +196,15 @@ namespace KAcRopueBD.Tests
 
             object parametros = "";
             Assert.Equal(2, ((object[])k[0].AS_GetRecords("RECONEXION", 2, out cuenta, 0, "", ref parametros, ref propietario)).Length);
-            Assert.Equal(DBNull.Value, k[1].AS_ApplyUpdates("RECONEXION", new object[0], 0, out cuenta, ref propietario));
             Assert.Equal(new object[] { "Dato" }, k[2].AS_DataRequest("RECONEXION", new object[] { "Dato" }));
             Assert.Contains("RECONEXION", (object[])k[3].AS_GetProviderNames());
             Assert.Equal(new object[] { "" }, k[4].AS_GetParams("RECONEXION", ref propietario));
             Assert.Equal(new object[] { 1, "ANA" }, k[5].AS_RowRequest("RECONEXION", 1, 0, ref propietario));
+            // The calls that change data are not resent, as the first attempt may have run: they raise, and the next call runs.
+            string inactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+            Assert.EndsWith(inactividad, Assert.Throws<COMException>(() => k[1].AS_ApplyUpdates("RECONEXION", new object[0], 0, out cuenta, ref propietario)).Message);
+            Assert.Equal(DBNull.Value, k[1].AS_ApplyUpdates("RECONEXION", new object[0], 0, out cuenta, ref propietario));
+            Assert.EndsWith(inactividad, Assert.Throws<COMException>(() => k[6].EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error)).Message);
             Assert.Equal(0, k[6].EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
 
             Action[] sinReintento =
@@ -214,7 +218,7 @@ namespace KAcRopueBD.Tests
             };
             foreach (Action llamada in sinReintento)
             {
-                Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", Assert.Throws<COMException>(llamada).Message);
+                Assert.EndsWith(inactividad, Assert.Throws<COMException>(llamada).Message);
             }
             Assert.Equal(0, k[7].ProgramLogin(new object[] { "ADMIN" }, out datos, out error));
             Assert.Equal(0, datos);
