@@ -181,7 +181,7 @@ namespace KAcRopueBD
             }
             catch (TimeoutException ext)
             {
-                // Unlike AS_ApplyUpdates and AS_GetRecords, a timeout here is not retried.
+                // Unlike AS_GetRecords, a timeout here is not retried.
                 throw new System.Runtime.InteropServices.COMException(ext.GetType().FullName + Message);
             }
             catch (Exception ext)
