@@ -68,8 +68,7 @@ namespace KAcRopueBD
             g_valueB = valueB;
             // Each call opens a new channel; the old one is aborted, as it may have lost its connection.
             if (com != null) ((System.ServiceModel.IClientChannel)(com)).Abort();
-            ServiceWrapper<IKAcRopueWCF> mServiceOpener = new ServiceWrapper<IKAcRopueWCF>(valueA, valueB);
-            com = mServiceOpener.Channel;
+            com = new ServiceWrapper<IKAcRopueWCF>(valueA, valueB).Channel;
         }
 
         #region IAppServer Members
@@ -304,10 +303,9 @@ namespace KAcRopueBD
             try
             {
                 g_data_in = p_data_in;
-                object[] pDataIN = (object[])p_data_in;
                 object[] pDataOUT;
 
-                int iResut = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int iResut = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
 
                 p_data_out = pDataOUT;
                 return iResut;
@@ -377,8 +375,7 @@ namespace KAcRopueBD
             }
             catch (FaultException ext)
             {
-                System.Runtime.InteropServices.COMException e = new System.Runtime.InteropServices.COMException(ext.Message);
-                throw e;
+                throw new System.Runtime.InteropServices.COMException(ext.Message);
             }
             catch (CommunicationException ext)
             {
@@ -424,15 +421,13 @@ namespace KAcRopueBD
         {
             try
             {
-                object[] olocal = (object[])pArrPrograma;
                 object[] arr;
-                com.BuscarPathProgramaArreglo(olocal, pStParams, pStTipUsua, pStCodUsua, out arr);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arr);
                 pDataOUT = arr;
             }
             catch (FaultException ext)
             {
-                System.Runtime.InteropServices.COMException e = new System.Runtime.InteropServices.COMException(ext.Message);
-                throw e;
+                throw new System.Runtime.InteropServices.COMException(ext.Message);
             }
             catch (CommunicationException ext)
             {
@@ -452,9 +447,7 @@ namespace KAcRopueBD
         {
             try
             {
-                object[] olocal = (object[])pDataIN;
-                int iResut = com.GenerarRMT(olocal);
-                return iResut;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ext)
             {
@@ -478,8 +471,7 @@ namespace KAcRopueBD
         {
             try
             {
-                object[] olocal = (object[])pDataIN;
-                com.AsignaEmpresa(olocal);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ext)
             {
@@ -505,10 +497,8 @@ namespace KAcRopueBD
             {
                 // If the cast fails, the InvalidCastException is reported through the last catch
                 // and is not retried.
-                Object[] olocal = (Object[])pDataIN;
-                int iResut = 0;
                 object[] pDatOU;
-                iResut = com.EjecutarSQL(olocal, out pDatOU, out pStError);
+                int iResut = com.EjecutarSQL((Object[])pDataIN, out pDatOU, out pStError);
                 pDataOUT = pDatOU;
                 return iResut;
             }
@@ -552,7 +542,7 @@ namespace KAcRopueBD
                 }
                 else
                 {
-                    ((System.ServiceModel.ICommunicationObject)(System.ServiceModel.IClientChannel)(com)).Close();
+                    ((System.ServiceModel.IClientChannel)(com)).Close();
                 }
             }
         }
