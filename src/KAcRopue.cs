@@ -115,7 +115,7 @@ namespace KAcRopueBD
             // DBNull becomes "", which then fails the array test and is sent as [""].
             if (Params is System.DBNull) Params = "";
             Object[] PamIN;
-            if (Params is object[] && !(Params is DBNull)) PamIN = (object[])Params;
+            if (Params is object[]) PamIN = (object[])Params;
             else
             {
                 PamIN = new Object[1];
